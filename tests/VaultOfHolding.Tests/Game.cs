@@ -22,15 +22,17 @@ internal static class Game
     }
 
     /// <summary>Types the lines into the console and returns what they printed.</summary>
-    public static string Run(params string[] lines)
+    public static string Run(params string[] lines) => Capture(() => Array.ForEach(lines, line => Smapi.Execute(line)));
+
+    /// <summary>Returns what the action printed.</summary>
+    public static string Capture(Action action)
     {
         TextWriter console = Console.Out;
         StringWriter output = new();
         Console.SetOut(output);
         try
         {
-            foreach (string line in lines)
-                Smapi.Execute(line);
+            action();
         }
         finally
         {
