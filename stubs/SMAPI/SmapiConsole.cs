@@ -93,7 +93,7 @@ public sealed class SmapiConsole
                 if (this.Containers.TryGetValue(args[0], out Chest container))
                     container.ShowMenu();
                 else
-                    Console.WriteLine($"No container named '{args[0]}'. The save has: {string.Join(", ", this.Containers.Keys)} (load it first).");
+                    Console.WriteLine(this.Containers.Count == 0 ? "No save is loaded: type load first." : $"No container named '{args[0]}'. The save has: {string.Join(", ", this.Containers.Keys)}.");
                 break;
             case "viewport":
                 Game1.uiViewport = new Rectangle(0, 0, int.Parse(args[0]), int.Parse(args[1]));

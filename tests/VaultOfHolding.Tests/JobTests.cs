@@ -9,6 +9,8 @@ namespace VaultOfHolding.Tests;
 /// <summary>One test for each job, run from the stand-in SMAPI console.</summary>
 public class JobTests
 {
+    private const string KitchenFridgeKey = "garnovex.VaultOfHolding/KitchenFridge";
+
     [Fact]
     public void LoadingWritesDefaultConfigAndAppliesPatches()
     {
@@ -61,12 +63,10 @@ public class JobTests
         foreach (Chest fridge in new[] { Game.Smapi.Containers["fridge"], Game.Smapi.Containers["cabinfridge"], newFridge })
         {
             Assert.True(fridge.fridge.Value);
-            Assert.Equal("true", fridge.modData[ModEntryKey]);
+            Assert.Equal("true", fridge.modData[KitchenFridgeKey]);
         }
         Assert.Empty(Game.Smapi.Containers["chest"].modData);
     }
-
-    private const string ModEntryKey = "garnovex.VaultOfHolding/KitchenFridge";
 
     [Fact]
     public void ScrollingGridShowsAWindowAndTakesTheRightItem()
