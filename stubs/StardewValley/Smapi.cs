@@ -80,7 +80,6 @@ namespace StardewModdingAPI
     /// <summary>A folder of JSON files.</summary>
     public interface IContentPack
     {
-        string DirectoryPath { get; }
         bool HasFile(string path);
         T ReadJsonFile<T>(string file) where T : class;
         void WriteJsonFile<T>(string file, T data) where T : class;
@@ -88,18 +87,18 @@ namespace StardewModdingAPI
 
     public sealed class ContentPack : IContentPack
     {
-        public ContentPack(string directoryPath) => this.DirectoryPath = directoryPath;
+        private readonly string directoryPath;
 
-        public string DirectoryPath { get; }
+        public ContentPack(string directoryPath) => this.directoryPath = directoryPath;
 
-        public bool HasFile(string path) => File.Exists(Path.Combine(this.DirectoryPath, path));
+        public bool HasFile(string path) => File.Exists(Path.Combine(this.directoryPath, path));
 
         /// <summary>Reads a JSON file of the folder, or null when it is missing.</summary>
         public T ReadJsonFile<T>(string file) where T : class
-            => this.HasFile(file) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(Path.Combine(this.DirectoryPath, file))) : null;
+            => this.HasFile(file) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(Path.Combine(this.directoryPath, file))) : null;
 
         public void WriteJsonFile<T>(string file, T data) where T : class
-            => File.WriteAllText(Path.Combine(this.DirectoryPath, file), JsonConvert.SerializeObject(data, Formatting.Indented));
+            => File.WriteAllText(Path.Combine(this.directoryPath, file), JsonConvert.SerializeObject(data, Formatting.Indented));
     }
 
     public sealed class ContentPackHelper
@@ -172,7 +171,6 @@ namespace StardewModdingAPI
 
     public interface IModHelper
     {
-        string DirectoryPath { get; }
         ModEvents Events { get; }
         CommandHelper ConsoleCommands { get; }
         ModRegistry ModRegistry { get; }
@@ -193,7 +191,6 @@ namespace StardewModdingAPI
             (this.Events, this.ConsoleCommands, this.ModRegistry, this.Input) = (events, commands, registry, input);
         }
 
-        public string DirectoryPath => this.folder.DirectoryPath;
         public ModEvents Events { get; }
         public CommandHelper ConsoleCommands { get; }
         public ModRegistry ModRegistry { get; }
