@@ -74,6 +74,7 @@ public class JobTests
         string opened = Game.NewGame("open bigstone", "fill_chest", "look");
         Assert.Equal((95, 5), (Game.Grid.capacity, Game.Grid.rows));
         Assert.Contains("Arrows drawn: down", opened);
+        Assert.Equal((88421, 88420), (Game.Grid.inventory[18].rightNeighborID, Game.Grid.inventory[94].rightNeighborID));
 
         string scrolled = Game.Run("click down", "look");
         Item second = Game.Smapi.Containers["bigstone"].Items[19];
