@@ -155,10 +155,11 @@ public sealed class SmapiConsole
                 Console.WriteLine(Game1.player.Items.Count > had ? $"The player took {Game1.player.Items[^1]}." : "Nothing was taken.");
                 break;
             case "click":
-                if (args[0] is "up" or "down" && !this.arrowCentres.ContainsKey(args[0]))
+                bool arrow = args[0] is "up" or "down";
+                if (arrow && !this.arrowCentres.ContainsKey(args[0]))
                     Console.WriteLine($"No {args[0]} arrow has been drawn.");
                 else
-                    this.Click(args[0] is "up" or "down" ? this.arrowCentres[args[0]] : new Point(int.Parse(args[0]), int.Parse(args[1])));
+                    this.Click(arrow ? this.arrowCentres[args[0]] : new Point(int.Parse(args[0]), int.Parse(args[1])));
                 break;
             case "wheel":
                 this.Input.Cursor = new CursorPosition(new Vector2(grid.xPositionOnScreen + grid.width / 2, grid.yPositionOnScreen + grid.height / 2));
