@@ -500,15 +500,15 @@ namespace VaultOfHolding
             // fallback intentionally comes last so the individual toggles remain
             // meaningful and each candidate category is checked only once.
             bool isAllowed = false;
-            // The first matching enabled category wins; a disabled category simply falls through
-            // to the next check.
-            if (ModEntry.Config.AllowFlowers && item.Category == StardewValley.Object.flowersCategory) isAllowed = true;
-            else if (ModEntry.Config.AllowFruits && item.Category == StardewValley.Object.FruitsCategory) isAllowed = true;
-            else if (ModEntry.Config.AllowVegetables && item.Category == StardewValley.Object.VegetableCategory) isAllowed = true;
-            else if (ModEntry.Config.AllowArtisanGoods && item.Category == StardewValley.Object.artisanGoodsCategory) isAllowed = true;
-            else if (ModEntry.Config.AllowCooking && item.Category == StardewValley.Object.CookingCategory) isAllowed = true;
-            else if (ModEntry.Config.AllowIngredients && item.Category == StardewValley.Object.ingredientsCategory) isAllowed = true;
-            else if (ModEntry.Config.AllowFish && item.Category == StardewValley.Object.FishCategory) isAllowed = true;
+            // The item's own category decides; only an item in none of these categories falls
+            // through to the edibility check.
+            if (item.Category == StardewValley.Object.flowersCategory) isAllowed = ModEntry.Config.AllowFlowers;
+            else if (item.Category == StardewValley.Object.FruitsCategory) isAllowed = ModEntry.Config.AllowFruits;
+            else if (item.Category == StardewValley.Object.VegetableCategory) isAllowed = ModEntry.Config.AllowVegetables;
+            else if (item.Category == StardewValley.Object.artisanGoodsCategory) isAllowed = ModEntry.Config.AllowArtisanGoods;
+            else if (item.Category == StardewValley.Object.CookingCategory) isAllowed = ModEntry.Config.AllowCooking;
+            else if (item.Category == StardewValley.Object.ingredientsCategory) isAllowed = ModEntry.Config.AllowIngredients;
+            else if (item.Category == StardewValley.Object.FishCategory) isAllowed = ModEntry.Config.AllowFish;
             else if (ModEntry.Config.AllowEdibleItems && item is StardewValley.Object obj && obj.Edibility > 0) isAllowed = true;
 
             if (!isAllowed)

@@ -50,6 +50,7 @@ public class JobTests
         Assert.Contains("Parsnip x5 went in.", output);
         Assert.Contains("[red message] Stone is not allowed in the fridge.", output);
         Assert.Contains("Stone x1 came back.", output);
+        Assert.Contains("Parsnip x1 came back.", Game.Run("config set 9 false", "put 24"));
     }
 
     [Fact]

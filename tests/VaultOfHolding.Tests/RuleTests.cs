@@ -22,12 +22,12 @@ public class RuleTests
         Assert.Contains("[red message] Legendary fish cannot be stored in the fridge.", Game.Run("put 163"));
         Assert.Contains("[red message] Dinosaur eggs cannot be stored in the fridge.", Game.Run("put 107"));
 
-        Game.Run("config set 7 false", "config set 10 false");
+        Game.Run("config set 7 false");
         Assert.Contains("[red message] Tulip is not allowed in the fridge.", Game.Run("put 591"));
-        Assert.Contains("Cheese x1 went in.", Game.Run("put 424"));
         Assert.Contains("Egg x1 went in.", Game.Run("put 176"));
         Game.Run("config set 14 false");
         Assert.Contains("Egg x1 came back.", Game.Run("put 176"));
+        Assert.Contains("Cheese x1 went in.", Game.Run("put 424"));
 
         Game.Run("close");
         Chest fridge = Game.Smapi.Containers["fridge"];
