@@ -82,9 +82,11 @@ public class ModEntry : Mod {
 
     /// <summary>Marks farmhouse kitchen fridges, including chests already placed in save files.</summary>
     private static void MarkKitchenFridges() {
-        // Every farmhouse is visited, including cabins, so each player's kitchen fridge gets
-        // marked.
-        foreach (FarmHouse farmhouse in Game1.locations.OfType<FarmHouse>()) {
+        // Every farmhouse is visited, including cabins (building interiors), so each player's
+        // kitchen fridge gets marked.
+        foreach (FarmHouse farmhouse in Game1.locations
+            .Concat(Game1.locations.SelectMany(location => location.buildings.Select(building => building.GetIndoors())))
+            .OfType<FarmHouse>()) {
             Chest? fridge = farmhouse.GetFridge(false);
             if (fridge is not null) {
                 // Setting both the fridge flag and the modData marker means IsKitchenFridge
@@ -561,8 +563,8 @@ public class ModEntry : Mod {
             string outputFile = Path.Combine(filePath, "cooking_ingredients.txt");
             File.WriteAllText(outputFile, output.ToString());
         }
-        catch (Exception) {
-            // Silently handle errors
+        catch (Exception ex) {
+            this.Monitor.Log($"Could not dump cooking ingredients: {ex}", LogLevel.Error);
         }
     }
 

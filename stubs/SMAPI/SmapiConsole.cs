@@ -122,20 +122,20 @@ public sealed class SmapiConsole
         }
     }
 
-    /// <summary>Loads the small save: a farmhouse and a cabin with unmarked fridges, three more containers and the player's items.</summary>
+    /// <summary>Loads the small save: a farmhouse and a cabin on the farm with unmarked fridges, three more containers and the player's items.</summary>
     private void LoadSave()
     {
         Game1.activeClickableMenu = null;
         Chest fridge = new("(BC)130"), cabinFridge = new("(BC)130"), miniFridge = new("(BC)216");
         miniFridge.fridge.Value = true;
-        Game1.locations = new() { new FarmHouse { Name = "FarmHouse", fridge = fridge }, new FarmHouse { Name = "Cabin", fridge = cabinFridge } };
+        Game1.locations = new() { new FarmHouse { Name = "FarmHouse", fridge = fridge }, new GameLocation { Name = "Farm", buildings = { new() { indoors = new FarmHouse { Name = "Cabin", fridge = cabinFridge } } } } };
         this.Containers = new() { ["fridge"] = fridge, ["cabinfridge"] = cabinFridge, ["bigstone"] = new("(BC)BigStoneChest"), ["chest"] = new("(BC)130"), ["minifridge"] = miniFridge };
         Game1.player = new Farmer();
         Game1.player.Items.AddRange(new[] { ("24", 30), ("613", 5), ("390", 20), ("163", 1), ("107", 1) }.Select(item => ItemRegistry.Create(item.Item1, item.Item2)));
         Context.IsWorldReady = true;
         this.Events.GameLoop.SaveLoaded?.Invoke(null, new());
         this.Events.GameLoop.DayStarted?.Invoke(null, new());
-        Console.WriteLine($"Loaded the save: the FarmHouse and a Cabin with their fridges; containers {string.Join(", ", this.Containers.Keys)}; the player has {string.Join(", ", Game1.player.Items)}.");
+        Console.WriteLine($"Loaded the save: the FarmHouse and a Cabin built on the Farm, with their fridges; containers {string.Join(", ", this.Containers.Keys)}; the player has {string.Join(", ", Game1.player.Items)}.");
     }
 
     private void MenuAction(ItemGrabMenu menu, Chest chest, string name, string[] args)

@@ -48,10 +48,22 @@ namespace StardewValley
         public static Vector2 ModifyCoordinatesForUIScale(Vector2 coordinates) => coordinates;
     }
 
-    /// <summary>A place in the world.</summary>
+    /// <summary>A place in the world, with the buildings placed in it.</summary>
     public class GameLocation
     {
         public string Name;
+        public List<Buildings.Building> buildings = new();
+    }
+}
+
+namespace StardewValley.Buildings
+{
+    /// <summary>A building placed in a location; a cabin's interior is not in <see cref="Game1.locations"/>.</summary>
+    public class Building
+    {
+        public GameLocation indoors;
+
+        public GameLocation GetIndoors() => this.indoors;
     }
 }
 

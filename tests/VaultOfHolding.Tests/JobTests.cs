@@ -58,7 +58,7 @@ public class JobTests
     {
         Game.NewGame();
         Chest newFridge = new("(BC)130");
-        ((FarmHouse)Game1.locations[1]).fridge = newFridge;
+        ((FarmHouse)Game1.locations[1].buildings[0].GetIndoors()).fridge = newFridge;
         Game.Run("newday");
 
         foreach (Chest fridge in new[] { Game.Smapi.Containers["fridge"], Game.Smapi.Containers["cabinfridge"], newFridge })
