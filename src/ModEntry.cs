@@ -53,7 +53,7 @@ namespace VaultOfHolding
     // HARMONY PATCHES
     // ==========================================
 
-    // Patch 1: Big Stone Chest storage increase (19x9 = 171 items)
+    // Big Stone Chest storage increase (19x9 = 171 items)
     [HarmonyPatch(typeof(Chest))]
     [HarmonyPatch("addItem")]
     [HarmonyPatch(new Type[] { typeof(Item) })]
@@ -108,7 +108,7 @@ namespace VaultOfHolding
         }
     }
 
-    // Patch 2: GetActualCapacity postfix
+    // GetActualCapacity postfix
     // Reports the configured capacity for the Big Stone Chest and the kitchen fridge.
     [HarmonyPatch(typeof(Chest))]
     [HarmonyPatch("GetActualCapacity")]
@@ -229,7 +229,7 @@ namespace VaultOfHolding
             IsBigStoneChest(chest) || IsFarmhouseFridge(chest);
     }
 
-    // Patch 4: InventoryMenu.draw prefix/postfix
+    // InventoryMenu.draw prefix/postfix
     // Slices actualInventory to the current scroll window before each draw frame.
     // name encodes original index so clicks map back to the full list.
     // Passes if Columns==0: handles Inventory and non-container ItemGrab draws safely.
@@ -307,7 +307,7 @@ namespace VaultOfHolding
         }
     }
 
-    // Patch 5: ItemGrabMenu constructor transpiler
+    // ItemGrabMenu constructor transpiler
     // The constructor bakes in capacity via GetActualCapacity(). This transpiler wraps
     // that call with LimitCapacityForUI, which returns the visible grid size for
     // scrollable containers and leaves every other context unchanged.
@@ -392,7 +392,7 @@ namespace VaultOfHolding
         }
     }
 
-    // Patch 6: ItemGrabMenu.FillOutStacks prefix/postfix
+    // ItemGrabMenu.FillOutStacks prefix/postfix
     // Temporarily swaps ItemsToGrabMenu.capacity to the full chest capacity before
     // stacks are filled, so items in hidden rows are considered too.
     // __state is the previous capacity used to restore it afterwards.
@@ -423,7 +423,7 @@ namespace VaultOfHolding
         }
     }
 
-    // Patch 7: Chest.addItem filter for the kitchen fridge.
+    // Chest.addItem filter for the kitchen fridge.
     // Only matched by specific parameter type (Item).
     [HarmonyPatch(typeof(Chest))]
     [HarmonyPatch("addItem")]
