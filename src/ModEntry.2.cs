@@ -25,7 +25,7 @@ public class ModEntry : Mod {
     internal static IMonitor Log;
 
     /// <summary>Global static reference to the mod helper.</summary>
-    internal static IModHelper H;
+    internal static IModHelper ModHelper;
 
     /// <summary>Global static reference to the mod instance.</summary>
     internal static ModEntry Instance;
@@ -33,7 +33,7 @@ public class ModEntry : Mod {
     /// <summary>Global static reference to the mod configuration.</summary>
     internal static ModConfig Config;
 
-    /// <summary>The unqualified ID for a Big Stone Chest.</summary>
+    /// <summary>The qualified item ID of a Big Stone Chest.</summary>
     private const string BIG_STONE_CHEST_ID = "(BC)BigStoneChest";
 
     /// <summary>Persistent marker for automatically configured kitchen fridges.</summary>
@@ -47,7 +47,7 @@ public class ModEntry : Mod {
     public override void Entry(IModHelper helper) {
         Instance = this;
         Log = Monitor;
-        H = helper;
+        ModHelper = helper;
         Config = helper.ReadConfig<ModConfig>();
 
         // Apply Harmony patches
@@ -395,12 +395,12 @@ public class ModEntry : Mod {
                     // The cursor is converted to UI-scaled coordinates so it matches the arrow
                     // bounds, which were built in menu space.
                     Point cursorPos = Utility.ModifyCoordinatesForUIScale(e.Cursor.GetScaledScreenPixels()).ToPoint();
-                    // totalRows counts rows hidden below the visible grid; for example 70 items in
+                    // hiddenRows counts the rows below the visible grid; for example 70 items in
                     // 10 columns with 5 visible rows gives ceil(7.0) - 5 = 2 hidden rows, so the
                     // offset can range from 0 to 20.
-                    int totalRows = (int)Math.Ceiling(inventory.actualInventory.Count / (float)BigStoneChestScrollManager.GetColumns()) - inventory.rows;
+                    int hiddenRows = (int)Math.Ceiling(inventory.actualInventory.Count / (float)BigStoneChestScrollManager.GetColumns()) - inventory.rows;
 
-                    if (totalRows > 0) {
+                    if (hiddenRows > 0) {
                         ClickableTextureComponent upArrow = BigStoneChestScrollManager.GetUpArrow();
                         ClickableTextureComponent downArrow = BigStoneChestScrollManager.GetDownArrow();
                         int currentOffset = BigStoneChestScrollManager.GetOffset();
@@ -417,9 +417,9 @@ public class ModEntry : Mod {
                             return;
                         }
 
-                        // Scrolling down stops once the offset reaches totalRows * columns, which
+                        // Scrolling down stops once the offset reaches hiddenRows * columns, which
                         // is the offset that shows the last row at the bottom.
-                        if (currentOffset < (totalRows * BigStoneChestScrollManager.GetColumns()) && downArrow.containsPoint(cursorPos.X, cursorPos.Y)) {
+                        if (currentOffset < (hiddenRows * BigStoneChestScrollManager.GetColumns()) && downArrow.containsPoint(cursorPos.X, cursorPos.Y)) {
                             downArrow.scale = 3f;
                             BigStoneChestScrollManager.SetOffset(currentOffset + BigStoneChestScrollManager.GetColumns());
                             this.Helper.Input.Suppress(e.Button);
@@ -461,9 +461,9 @@ public class ModEntry : Mod {
 
         // Same hidden-row count as the click handler, so an arrow is only drawn when a click on it
         // would actually scroll.
-        int totalRows = (int)Math.Ceiling(inventory.actualInventory.Count / (float)BigStoneChestScrollManager.GetColumns()) - inventory.rows;
+        int hiddenRows = (int)Math.Ceiling(inventory.actualInventory.Count / (float)BigStoneChestScrollManager.GetColumns()) - inventory.rows;
 
-        if (totalRows > 0) {
+        if (hiddenRows > 0) {
             Point cursorPos = Utility.ModifyCoordinatesForUIScale(this.Helper.Input.GetCursorPosition().GetScaledScreenPixels()).ToPoint();
             int currentOffset = BigStoneChestScrollManager.GetOffset();
             ClickableTextureComponent upArrow = BigStoneChestScrollManager.GetUpArrow();
@@ -476,7 +476,7 @@ public class ModEntry : Mod {
             }
 
             // The down arrow disappears once the last row is visible.
-            if (currentOffset < (totalRows * BigStoneChestScrollManager.GetColumns())) {
+            if (currentOffset < (hiddenRows * BigStoneChestScrollManager.GetColumns())) {
                 downArrow.tryHover(cursorPos.X, cursorPos.Y);
                 downArrow.draw(e.SpriteBatch);
             }
@@ -557,10 +557,10 @@ public class ModEntry : Mod {
             }
 
             // Write to file in diagnostics folder
-            string filePath = Path.Combine(Constants.GamePath, "diagnostics", "vault-of-holding");
-            Directory.CreateDirectory(filePath);
+            string directoryPath = Path.Combine(Constants.GamePath, "diagnostics", "vault-of-holding");
+            Directory.CreateDirectory(directoryPath);
 
-            string outputFile = Path.Combine(filePath, "cooking_ingredients.txt");
+            string outputFile = Path.Combine(directoryPath, "cooking_ingredients.txt");
             File.WriteAllText(outputFile, output.ToString());
         }
         catch (Exception ex) {
