@@ -490,10 +490,10 @@ public class ModEntry : Mod {
 
         try {
             // Get all items that are used in cooking recipes
-            System.Collections.Generic.HashSet<string> cookingIngredients = new System.Collections.Generic.HashSet<string>();
+            HashSet<string> cookingIngredients = new HashSet<string>();
 
             // Load cooking recipes from Data/CookingRecipes (uses category IDs)
-            var cookingRecipesData = Game1.content.Load<System.Collections.Generic.Dictionary<string, string>>("Data/CookingRecipes");
+            var cookingRecipesData = Game1.content.Load<Dictionary<string, string>>("Data/CookingRecipes");
 
             foreach (var kvp in cookingRecipesData) {
                 // Recipe fields are separated by '/', and the first field holds the ingredient
@@ -506,19 +506,17 @@ public class ModEntry : Mod {
                     // Ingredients are stored in pairs: (item/category ID) (quantity)
                     // We only need the item/category IDs, so skip every odd index
                     for (int i = 0; i < ingredients.Length; i += 2) {
-                        if (i < ingredients.Length) {
-                            string itemId = ingredients[i];
+                        string itemId = ingredients[i];
 
-                            // Check if it's a category (negative ID)
-                            if (itemId.StartsWith("-")) {
-                                int categoryId = int.Parse(itemId);
-                                // Get all items in this category
-                                AddItemsByCategory(cookingIngredients, categoryId);
-                            }
-                            else {
-                                // It's a specific item, add it directly
-                                cookingIngredients.Add(itemId);
-                            }
+                        // Check if it's a category (negative ID)
+                        if (itemId.StartsWith("-")) {
+                            int categoryId = int.Parse(itemId);
+                            // Get all items in this category
+                            this.AddItemsByCategory(cookingIngredients, categoryId);
+                        }
+                        else {
+                            // It's a specific item, add it directly
+                            cookingIngredients.Add(itemId);
                         }
                     }
                 }
@@ -569,9 +567,9 @@ public class ModEntry : Mod {
     }
 
     /// <summary>Add all items in a category to the ingredients list.</summary>
-    private void AddItemsByCategory(System.Collections.Generic.HashSet<string> ingredients, int categoryId) {
+    private void AddItemsByCategory(HashSet<string> ingredients, int categoryId) {
         // Load all object data to find items in this category
-        var objectData = Game1.content.Load<System.Collections.Generic.Dictionary<string, StardewValley.GameData.Objects.ObjectData>>("Data/Objects");
+        var objectData = Game1.content.Load<Dictionary<string, ObjectData>>("Data/Objects");
 
         foreach (var kvp in objectData) {
             string itemId = kvp.Key;
@@ -677,7 +675,7 @@ public class ModEntry : Mod {
         var skippedCount = 0;
 
         // Get all items from object data
-        var objectData = Game1.content.Load<System.Collections.Generic.Dictionary<string, StardewValley.GameData.Objects.ObjectData>>("Data/Objects");
+        var objectData = Game1.content.Load<Dictionary<string, ObjectData>>("Data/Objects");
 
         foreach (var kvp in objectData) {
             string itemId = kvp.Key;
@@ -753,7 +751,7 @@ public class ModEntry : Mod {
         }
 
         // Also add big craftables
-        var bigCraftables = Game1.content.Load<System.Collections.Generic.Dictionary<string, BigCraftableData>>("Data/BigCraftables");
+        var bigCraftables = Game1.content.Load<Dictionary<string, BigCraftableData>>("Data/BigCraftables");
 
         foreach (var kvp in bigCraftables) {
             try {
@@ -788,7 +786,7 @@ public class ModEntry : Mod {
 
         // Try to add furniture (this might be slow for many furniture items)
         try {
-            var furnitureData = Game1.content.Load<System.Collections.Generic.Dictionary<string, string>>("Data/Furniture");
+            var furnitureData = Game1.content.Load<Dictionary<string, string>>("Data/Furniture");
             foreach (var kvp in furnitureData) {
                 try {
                     string fqid = $"(F){kvp.Key}";
@@ -842,7 +840,6 @@ public class ModEntry : Mod {
             category == SObject.FruitsCategory ||
             category == SObject.artisanGoodsCategory ||
             category == SObject.flowersCategory ||
-            category == SObject.GreensCategory ||
             category == SObject.GreensCategory ||
             category == SObject.sellAtPierresAndMarnies ||
             category == SObject.SyrupCategory ||

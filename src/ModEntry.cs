@@ -127,14 +127,12 @@ namespace VaultOfHolding
                 // Must match the capacity computed in the addItem prefix, or the UI and the add
                 // limit disagree.
                 int rows = ModEntry.Config.ChestVisibleRows + ModEntry.Config.ChestHiddenRows;
-                int capacity = ModEntry.Config.ChestColumns * rows;
-                __result = capacity;
+                __result = ModEntry.Config.ChestColumns * rows;
             }
             else if (ModEntry.IsKitchenFridge(__instance))
             {
                 int rows = ModEntry.Config.FridgeVisibleRows + ModEntry.Config.FridgeHiddenRows;
-                int capacity = ModEntry.Config.FridgeColumns * rows;
-                __result = capacity;
+                __result = ModEntry.Config.FridgeColumns * rows;
             }
         }
     }
@@ -153,15 +151,15 @@ namespace VaultOfHolding
         /// controller navigation.
         /// </summary>
         private static readonly PerScreen<ClickableTextureComponent> UpArrow = new(() => new ClickableTextureComponent(
-            Microsoft.Xna.Framework.Rectangle.Empty,
+            Rectangle.Empty,
             Game1.mouseCursors,
-            new Microsoft.Xna.Framework.Rectangle(421, 459, 11, 12),
+            new Rectangle(421, 459, 11, 12),
             4f)
         { myID = 88421, downNeighborID = 88420 });
         private static readonly PerScreen<ClickableTextureComponent> DownArrow = new(() => new ClickableTextureComponent(
-            Microsoft.Xna.Framework.Rectangle.Empty,
+            Rectangle.Empty,
             Game1.mouseCursors,
-            new Microsoft.Xna.Framework.Rectangle(421, 472, 11, 12),
+            new Rectangle(421, 472, 11, 12),
             4f)
         { myID = 88420, upNeighborID = 88421 });
 
@@ -373,7 +371,7 @@ namespace VaultOfHolding
             if (context is Chest chest)
             {
                 if (chest.QualifiedItemId == "(BC)BigStoneChest")
-                    {
+                {
                     // Visible grid size, fitted to the current viewport.
                     return BigStoneChestScrollManager.GetResponsiveVisibleCapacity(
                         ModEntry.Config.ChestColumns,

@@ -152,7 +152,7 @@ internal static class PlayerConfigStore
             string directory = Path.Combine(Constants.GamePath, DirectoryName);
             Directory.CreateDirectory(directory);
             return owner.ContentPacks.CreateFake(directory);
-        })).Value!;
+        })).Value;
     }
 
     private static string GetPath(string fileName)
